@@ -9,11 +9,9 @@ using Nop.Web.Framework.Controllers;
 using GoPay;
 using Microsoft.AspNetCore.Http;
 using Nop.Core;
-using Nop.Core.Caching;
 using Nop.Services.Payments;
 using Microsoft.AspNetCore.Routing;
 using Nop.Web.Framework.Components;
-using Nop.Web.Framework.Models.Extensions;
 using Nop.Web.Framework.Mvc.Filters;
 using Fendalia.Plugin.Payments.GoPay.Models;
 

@@ -1,3 +1,4 @@
+using Fendalia.Plugin.Payments.GoPay.Controllers;
 using Fendalia.Plugin.Payments.GoPay.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
@@ -44,6 +45,8 @@ public class GoPayStartup : INopStartup
             
             // Scoped so each request gets its own instance with the current HTTP and work context.
             services.AddScoped<ProcessPaymentService>();
+            // ProcessPaymentService takes the admin controller from the container.
+            services.AddScoped<GoPayController>();
             
         }
 }
