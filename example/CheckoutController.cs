@@ -29,7 +29,7 @@ public class CheckoutController : Controller
     public IActionResult Index() => View(_paymentMethod);
 
     [HttpPost]
-    public async Task<IActionResult> PlaceOrder(decimal[] price)
+    public async Task<IActionResult> PlaceOrder(decimal[] price, decimal shipping)
     {
         var errors = await _paymentMethod.ValidatePaymentFormAsync(Request.Form);
         if (errors.Any())
@@ -39,10 +39,8 @@ public class CheckoutController : Controller
             return BadRequest(result.Errors);
 
         var customer = await _workContext.GetCurrentCustomerAsync();
-        var order = new Order { CustomerId = customer.Id, OrderStatusId = (int)OrderStatus.Pending, PaymentStatus = PaymentStatus.Pending };
+        var order = new Order { CustomerId = customer.Id, OrderStatusId = (int)OrderStatus.Pending, PaymentStatus = PaymentStatus.Pending, OrderTotal = price.Sum() + shipping };
         await _orderService.InsertOrderAsync(order);
-        foreach (var itemPrice in price)
-            await _orderService.InsertOrderItemAsync(new OrderItem { OrderId = order.Id, PriceExclTax = itemPrice });
 
         await _paymentMethod.PostProcessPaymentAsync(new PostProcessPaymentRequest { Order = order });
 

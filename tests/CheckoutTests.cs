@@ -4,7 +4,7 @@ using GoPay.Model.Payments;
 using Nop.Core;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Payments;
-using Nop.Core.Domain.Shipping;
+using Nop.Services.Configuration;
 using Nop.Services.InMemory;
 using Nop.Services.Logging;
 using Nop.Services.Orders;
@@ -49,11 +49,11 @@ public class CheckoutTests
     }
 
     [Fact]
-    public async Task Placed_order_redirects_to_the_gateway_payment()
+    public async Task Placed_order_redirects_to_the_gateway_payment_of_the_order_total()
     {
         using var shop = await ConfiguredShop();
 
-        var response = await shop.Checkout("100.456", "50");
+        var response = await shop.Post("/checkout", ("price", "100.45"), ("price", "50"), ("shipping", "49.50"));
 
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         var payment = RecordedPayment(response);
@@ -61,7 +61,7 @@ public class CheckoutTests
         var storeUrl = shop.Get<IStoreContext>().GetCurrentStore().Url;
         Assert.Equal(response.Headers.Location!.ToString(), payment.GwUrl);
         Assert.StartsWith(SandboxUrl, payment.GwUrl);
-        Assert.Equal((15045L, global::GoPay.Common.Currency.CZK, order.Id.ToString(), "shopper@example.com", 8123L),
+        Assert.Equal((19995L, global::GoPay.Common.Currency.CZK, order.Id.ToString(), "shopper@example.com", 8123L),
             (payment.Amount, payment.Currency, payment.OrderNumber, payment.Payer.Contact.Email, payment.Target.GoId));
         Assert.Equal((storeUrl + "checkout/completed", storeUrl + "handler"), (payment.Callback.ReturnUrl, payment.Callback.NotificationUrl));
     }
@@ -94,10 +94,27 @@ public class CheckoutTests
         GPConnector.SetState(canceled.Id, Payment.SessionState.CANCELED);
         (await shop.Client.GetAsync($"/handler?id={paid.Id}")).EnsureSuccessStatusCode();
         (await shop.Client.GetAsync($"/handler?id={canceled.Id}")).EnsureSuccessStatusCode();
+        (await shop.Client.GetAsync($"/handler?id={canceled.Id}")).EnsureSuccessStatusCode();
 
         Assert.Equal(PaymentStatus.Paid, paidOrder.PaymentStatus);
-        Assert.Equal(((int)OrderStatus.Cancelled, PaymentStatus.Voided, (int)ShippingStatus.ShippingNotRequired),
-            (canceledOrder.OrderStatusId, canceledOrder.PaymentStatus, canceledOrder.ShippingStatusId));
+        Assert.Equal(((int)OrderStatus.Cancelled, PaymentStatus.Pending), (canceledOrder.OrderStatusId, canceledOrder.PaymentStatus));
+    }
+
+    [Fact]
+    public async Task Checkout_and_notification_use_the_current_store_settings()
+    {
+        using var shop = new Shop();
+        await shop.Install();
+        var settingService = shop.Get<ISettingService>();
+        var settings = await settingService.LoadSettingAsync<GoPaySettings>(1);
+        (settings.Identifier, settings.Secret, settings.GoID) = ("client", "secret", "8123");
+        await settingService.SaveSettingAsync(settings, 1);
+
+        var payment = RecordedPayment(await shop.Checkout("10"));
+        GPConnector.SetState(payment.Id, Payment.SessionState.PAID);
+        (await shop.Client.GetAsync($"/handler?id={payment.Id}")).EnsureSuccessStatusCode();
+
+        Assert.Equal(PaymentStatus.Paid, (await LatestOrder(shop)).PaymentStatus);
     }
 
     [Fact]
@@ -122,6 +139,7 @@ public class CheckoutTests
     public async Task Completed_page_shows_the_latest_order_payment_status()
     {
         using var shop = await ConfiguredShop();
+        Assert.DoesNotContain("Payment status", await shop.Client.GetStringAsync("/checkout/completed"));
         await shop.Checkout("10");
 
         Assert.Contains("Payment status: Pending", await shop.Client.GetStringAsync("/checkout/completed"));

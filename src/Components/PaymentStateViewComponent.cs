@@ -40,14 +40,14 @@ public class PaymentStateViewComponent : NopViewComponent
     }
     #endregion
     /// <summary>
-    /// Takes the first order returned by the order search for the current customer; a customer with
-    /// no orders causes a null dereference.
+    /// Takes the first order returned by the order search for the current customer; 0 when the
+    /// customer has no orders.
     /// </summary>
     public async Task<int> GetCurrentOrderId()
     {
         var customer = (await _workContext.GetCurrentCustomerAsync()).Id;
 
-        var orderss = (await _orderService.SearchOrdersAsync(customerId: customer)).FirstOrDefault().Id;
+        var orderss = (await _orderService.SearchOrdersAsync(customerId: customer)).FirstOrDefault()?.Id ?? 0;
 
         return orderss;
 
@@ -56,6 +56,8 @@ public class PaymentStateViewComponent : NopViewComponent
     {
         var currentOrderId = await GetCurrentOrderId();
         var order = await _orderService.GetOrderByIdAsync(currentOrderId);
+        if (order == null)
+            return Content(string.Empty);
         // Holds the localized payment status text, not a payment method name.
         var paymentMethod = await _localizationService.GetLocalizedEnumAsync(order.PaymentStatus);
         PaymentStatus paymentStatus;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Nop.Core;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Payments;
-using Nop.Core.Domain.Shipping;
 using Nop.Services.Configuration;
 using Nop.Services.Logging;
 using Nop.Services.Orders;
@@ -55,7 +54,7 @@ namespace Fendalia.Plugin.Payments.GoPay.Controllers
         [HttpGet]
         public async Task<IActionResult> HandlePaymentAsync([FromQuery] string id, [FromQuery] string parent_id)
         {
-            int storeScope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
+            int storeScope = _storeContext.GetCurrentStore().Id;
             GoPaySettings goPaySettings = await _settingService.LoadSettingAsync<GoPaySettings>(storeScope);
             string ClientID = goPaySettings.Identifier;
             string ClientSecret = goPaySettings.Secret;
@@ -100,14 +99,12 @@ namespace Fendalia.Plugin.Payments.GoPay.Controllers
             {
                 await _orderProcessingService.MarkOrderAsPaidAsync(order);
             }
-            else if (response.State == global::GoPay.Model.Payments.Payment.SessionState.CANCELED)
+            else if (response.State == global::GoPay.Model.Payments.Payment.SessionState.CANCELED && _orderProcessingService.CanCancelOrder(order))
             {
-                // A cancelled payment cancels the order, voids the payment and drops shipping in a
-                // single update; other states leave the order as it is.
-                order.OrderStatusId = (int)OrderStatus.Cancelled; // Cancelled
-                order.PaymentStatusId = (int)PaymentStatus.Voided; // Voided   
-                order.ShippingStatusId = (int)ShippingStatus.ShippingNotRequired; // Shipping not required
-                await _orderService.UpdateOrderAsync(order);
+                // A cancelled payment cancels the order through the order processing service, which
+                // returns stock, adds notes and raises the cancel events; other states leave the
+                // order as it is.
+                await _orderProcessingService.CancelOrderAsync(order, true);
             }
             // Returned for every state that passes the checks, including states that change
             // nothing.

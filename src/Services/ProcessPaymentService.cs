@@ -74,9 +74,9 @@ public class ProcessPaymentService
 
     public async Task ProcessGoPayPayment(PostProcessPaymentRequest postProcessPaymentRequest)
     {
-      var storeScope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
+      var storeScope = _storeContext.GetCurrentStore().Id;
       
-    // Settings are loaded for the active store scope, so per-store overrides apply to credentials
+    // Settings are loaded for the current store, so per-store overrides apply to credentials
     // and test mode.
     var settings = await _settingService.LoadSettingAsync<GoPaySettings>(storeScope);
             var clientId = settings.Identifier;
@@ -108,16 +108,12 @@ public class ProcessPaymentService
         decimal price = 0;
         int priceInt;
 
-        // The amount is the sum of item prices without tax; shipping, tax and order-level
-        // adjustments are not included.
-        foreach (var item in await _orderService.GetOrderItemsAsync(postProcessPaymentRequest.Order.Id))
-        {
-            price += item.PriceExclTax; // Cena už s aplikovanou slevou.
-        }
+        // The amount is the order total, with tax, shipping, fees and discounts applied.
+        price = postProcessPaymentRequest.Order.OrderTotal;
 
-        // Amount is in minor units, truncated: for example 123.456 becomes 12345. Totals above
+        // Amount is in minor units, rounded: for example 123.456 becomes 12346. Totals above
         // about 21.4 million overflow int.
-        priceInt = (int)(price * 100);
+        priceInt = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
         
         var basePayment = new BasePayment
         {

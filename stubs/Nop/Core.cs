@@ -96,20 +96,13 @@ namespace Nop.Core.Domain.Orders
 
         public int PaymentStatusId { get; set; }
 
-        public int ShippingStatusId { get; set; }
+        public decimal OrderTotal { get; set; }
 
         public PaymentStatus PaymentStatus
         {
             get => (PaymentStatus)PaymentStatusId;
             set => PaymentStatusId = (int)value;
         }
-    }
-
-    public class OrderItem : BaseEntity
-    {
-        public int OrderId { get; set; }
-
-        public decimal PriceExclTax { get; set; }
     }
 
     public class ShoppingCartItem
@@ -128,15 +121,6 @@ namespace Nop.Core.Domain.Payments
     public enum PaymentStatus
     {
         Pending = 10,
-        Paid = 30,
-        Voided = 50
-    }
-}
-
-namespace Nop.Core.Domain.Shipping
-{
-    public enum ShippingStatus
-    {
-        ShippingNotRequired = 10
+        Paid = 30
     }
 }

@@ -153,7 +153,6 @@ public class InMemoryWorkContext : IWorkContext
 public class InMemoryOrderService : IOrderService, IOrderProcessingService
 {
     private readonly ConcurrentDictionary<int, Order> _orders = new();
-    private readonly ConcurrentDictionary<int, OrderItem> _orderItems = new();
     private int _lastId;
 
     public Task<Order> GetOrderByIdAsync(int orderId) => Task.FromResult(_orders.GetValueOrDefault(orderId));
@@ -161,22 +160,7 @@ public class InMemoryOrderService : IOrderService, IOrderProcessingService
     public Task InsertOrderAsync(Order order)
     {
         order.Id = Interlocked.Increment(ref _lastId);
-        return UpdateOrderAsync(order);
-    }
-
-    public Task UpdateOrderAsync(Order order)
-    {
         _orders[order.Id] = order;
-        return Task.CompletedTask;
-    }
-
-    public Task<IList<OrderItem>> GetOrderItemsAsync(int orderId) =>
-        Task.FromResult<IList<OrderItem>>(_orderItems.Values.Where(i => i.OrderId == orderId).ToList());
-
-    public Task InsertOrderItemAsync(OrderItem orderItem)
-    {
-        orderItem.Id = Interlocked.Increment(ref _lastId);
-        _orderItems[orderItem.Id] = orderItem;
         return Task.CompletedTask;
     }
 
@@ -188,7 +172,19 @@ public class InMemoryOrderService : IOrderService, IOrderProcessingService
     public Task MarkOrderAsPaidAsync(Order order)
     {
         order.PaymentStatus = PaymentStatus.Paid;
-        return UpdateOrderAsync(order);
+        return Task.CompletedTask;
+    }
+
+    public bool CanCancelOrder(Order order) => order.OrderStatusId != (int)OrderStatus.Cancelled;
+
+    /// <summary>Sets the order status alone: this host keeps no stock, notes or events.</summary>
+    public Task CancelOrderAsync(Order order, bool notifyCustomer)
+    {
+        if (!CanCancelOrder(order))
+            throw new InvalidOperationException("Cannot do cancel for order.");
+
+        order.OrderStatusId = (int)OrderStatus.Cancelled;
+        return Task.CompletedTask;
     }
 }
 

@@ -181,12 +181,6 @@ namespace Nop.Services.Orders
 
         Task InsertOrderAsync(Order order);
 
-        Task UpdateOrderAsync(Order order);
-
-        Task<IList<OrderItem>> GetOrderItemsAsync(int orderId);
-
-        Task InsertOrderItemAsync(OrderItem orderItem);
-
         /// <summary>Orders of a customer, newest first.</summary>
         Task<IList<Order>> SearchOrdersAsync(int customerId = 0);
     }
@@ -194,6 +188,11 @@ namespace Nop.Services.Orders
     public interface IOrderProcessingService
     {
         Task MarkOrderAsPaidAsync(Order order);
+
+        bool CanCancelOrder(Order order);
+
+        /// <summary>Cancels the order; the host also returns its stock, adds notes and raises the cancel events.</summary>
+        Task CancelOrderAsync(Order order, bool notifyCustomer);
     }
 
     /// <summary>Injected into the plugin's service, not called.</summary>

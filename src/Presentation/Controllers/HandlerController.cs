@@ -37,7 +37,7 @@ public class HandlerController : ControllerBase
     [HttpGet]
     public async Task<IActionResult> HandlePaymentAsync([FromQuery] string id, [FromQuery] string parent_id)
     {
-        var storeScope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
+        var storeScope = _storeContext.GetCurrentStore().Id;
         var settings = await _settingService.LoadSettingAsync<GoPaySettings>(storeScope);
         var clientId = settings.Identifier;
         var clientSecret = settings.Secret;
@@ -62,12 +62,9 @@ public class HandlerController : ControllerBase
         {
             await _orderProcessingService.MarkOrderAsPaidAsync(order);
         }
-        else if (result.State == Payment.SessionState.CANCELED)
+        else if (result.State == Payment.SessionState.CANCELED && _orderProcessingService.CanCancelOrder(order))
         {
-            order.OrderStatus = global::Nop.Core.Domain.Orders.OrderStatus.Cancelled;
-            order.PaymentStatus = global::Nop.Core.Domain.Payments.PaymentStatus.Voided;
-            order.ShippingStatus = global::Nop.Core.Domain.Shipping.ShippingStatus.ShippingNotRequired;
-            await _orderService.UpdateOrderAsync(order);
+            await _orderProcessingService.CancelOrderAsync(order, true);
         }
 
         return Ok(new { Message = "Payment status processed successfully" });

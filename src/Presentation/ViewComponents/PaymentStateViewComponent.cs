@@ -35,20 +35,22 @@ public class PaymentStateViewComponent : NopViewComponent
     }
 
     /// <summary>
-    /// Takes the first order returned by the search for the current customer; FirstOrDefault yields
-    /// null when the customer has none, and reading Id then throws.
+    /// Takes the first order returned by the search for the current customer; 0 when the customer
+    /// has none.
     /// </summary>
     public async Task<int> GetCurrentOrderId()
     {
         var customer = await _workContext.GetCurrentCustomerAsync();
         var orders = await _orderService.SearchOrdersAsync(customerId: customer.Id);
-        return orders.FirstOrDefault().Id;
+        return orders.FirstOrDefault()?.Id ?? 0;
     }
     
     public async Task<IViewComponentResult> InvokeAsync()
     {
         var orderId = await GetCurrentOrderId();
         var order = await _orderService.GetOrderByIdAsync(orderId);
+        if (order == null)
+            return Content(string.Empty);
         // The localized label is what the view shows, so the model carries display text rather
         // than the enum value.
         var paymentMethodStatus = await _localizationService.GetLocalizedEnumAsync(order.PaymentStatus);

@@ -68,7 +68,7 @@ public class ProcessPaymentService
 
     public async Task ProcessGoPayPayment(PostProcessPaymentRequest postProcessPaymentRequest)
     {
-        var scope = await _storeContext.GetActiveStoreScopeConfigurationAsync();
+        var scope = _storeContext.GetCurrentStore().Id;
         var settings = await _settingService.LoadSettingAsync<GoPaySettings>(scope);
         var clientId = settings.Identifier;
         var secret = settings.Secret;
@@ -94,20 +94,12 @@ public class ProcessPaymentService
         string orderId = postProcessPaymentRequest.Order.Id.ToString();
         var currencyCode = (await _workContext.GetWorkingCurrencyAsync()).CurrencyCode;
         
-        // Only the order's items are read here; shipping, fees and discounts on the order are not
-        // part of the summed amount.
-        var order = await _orderService.GetOrderItemsAsync(postProcessPaymentRequest.Order.Id);
-
-        decimal price = 0;
+        // The order total already holds shipping, tax, fees and discounts.
+        decimal price = postProcessPaymentRequest.Order.OrderTotal;
         
-        foreach (var orderItem in order)
-        {
-            price += orderItem.PriceExclTax;
-        }
-        
-        // The gateway takes amounts in minor units, so 123.456 becomes 12345; the cast truncates
-        // any fraction beyond two decimals instead of rounding.
-        var _amount = (int)(price * 100);
+        // The gateway takes amounts in minor units, so 123.456 becomes 12346; any fraction beyond
+        // two decimals is rounded.
+        var _amount = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
 
         // The currency is always CZK, whatever the working currency read above is.
         var payment = new BasePayment
