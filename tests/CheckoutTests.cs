@@ -23,12 +23,15 @@ public class CheckoutTests
         return shop;
     }
 
-    private static Payment RecordedPayment(HttpResponseMessage redirect)
+    private static GPConnector SandboxConnector()
     {
         var connector = new GPConnector(SandboxUrl, "client", "secret");
         connector.GetAppToken();
-        return connector.PaymentStatus(long.Parse(redirect.Headers.Location!.ToString().Split('/').Last()));
+        return connector;
     }
+
+    private static Payment RecordedPayment(HttpResponseMessage redirect) =>
+        SandboxConnector().PaymentStatus(long.Parse(redirect.Headers.Location!.ToString().Split('/').Last()));
 
     private static async Task<Order> LatestOrder(Shop shop) => (await shop.Get<IOrderService>().SearchOrdersAsync(1)).First();
 
@@ -123,8 +126,7 @@ public class CheckoutTests
         using var shop = await ConfiguredShop();
         var payment = RecordedPayment(await shop.Checkout("10"));
         GPConnector.SetState(payment.Id, Payment.SessionState.PAID);
-        var connector = new GPConnector(SandboxUrl, "client", "secret");
-        connector.GetAppToken();
+        var connector = SandboxConnector();
         async Task<long> Create(string orderNumber) => (await connector.CreatePaymentAsync(new Payment
             { Amount = 1, OrderNumber = orderNumber, Target = new global::GoPay.Model.Payment.Target { GoId = 8123 } })).Id;
 
