@@ -45,11 +45,11 @@ public class PaymentStateViewComponent : NopViewComponent
     /// </summary>
     public async Task<int> GetCurrentOrderId()
     {
-        var customer = (await _workContext.GetCurrentCustomerAsync()).Id;
+        var customerId = (await _workContext.GetCurrentCustomerAsync()).Id;
 
-        var orderss = (await _orderService.SearchOrdersAsync(customerId: customer)).FirstOrDefault()?.Id ?? 0;
+        var orderId = (await _orderService.SearchOrdersAsync(customerId: customerId)).FirstOrDefault()?.Id ?? 0;
 
-        return orderss;
+        return orderId;
 
     }
     public async Task<IViewComponentResult> InvokeAsync()
@@ -58,14 +58,13 @@ public class PaymentStateViewComponent : NopViewComponent
         var order = await _orderService.GetOrderByIdAsync(currentOrderId);
         if (order == null)
             return Content(string.Empty);
-        // Holds the localized payment status text, not a payment method name.
-        var paymentMethod = await _localizationService.GetLocalizedEnumAsync(order.PaymentStatus);
+        var paymentMethodStatus = await _localizationService.GetLocalizedEnumAsync(order.PaymentStatus);
         PaymentStatus paymentStatus;
         try
         {
             // Parsing works only when the localized text matches an enum name (case-insensitive);
             // otherwise the status falls back to Pending.
-            paymentStatus = (PaymentStatus)Enum.Parse(typeof(PaymentStatus), paymentMethod, true);
+            paymentStatus = (PaymentStatus)Enum.Parse(typeof(PaymentStatus), paymentMethodStatus, true);
             // Only the in-memory order is changed here; nothing is saved.
             order.PaymentStatus = paymentStatus;
         }
@@ -77,7 +76,7 @@ public class PaymentStateViewComponent : NopViewComponent
         // The view receives only the localized status text.
         var model = new OrderDetailsModel
         {
-            PaymentMethodStatus = paymentMethod,
+            PaymentMethodStatus = paymentMethodStatus,
         };
         return View("~/Plugins/Fendalia.Plugin.Payments.GoPay/Views/PaymentState.cshtml", model);
     }

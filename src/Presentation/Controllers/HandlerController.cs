@@ -42,14 +42,14 @@ public class HandlerController : ControllerBase
         var clientId = settings.Identifier;
         var clientSecret = settings.Secret;
         var goId = settings.GoID;
-        var isPaymentActive = settings.IsTest;
+        var isTest = settings.IsTest;
         var store = _storeContext.GetCurrentStore().Url;
 
 
         // Обработка платежей
         var goPay = new GPConnector(_testUrl, clientId, clientSecret, true);
         var gopayPaymentId = long.Parse(id);
-        if (!isPaymentActive)
+        if (!isTest)
         {
             goPay = new GPConnector(_productionUrl, clientId, clientSecret, true); //Test URL : https://gw.sandbox.gopay.com/api
         }

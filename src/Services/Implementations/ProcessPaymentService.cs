@@ -99,12 +99,12 @@ public class ProcessPaymentService
         
         // The gateway takes amounts in minor units, so 123.456 becomes 12346; any fraction beyond
         // two decimals is rounded.
-        var _amount = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
+        var amount = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
 
         // The currency is always CZK, whatever the working currency read above is.
         var payment = new BasePayment
         {
-            Amount = _amount,
+            Amount = amount,
             Currency = Currency.CZK,
             OrderNumber = orderId,
             Payer = new Payer
