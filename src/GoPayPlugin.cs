@@ -124,10 +124,6 @@ public class GoPayPlugin: BasePlugin, IWidgetPlugin, IPaymentMethod
     /// </summary>
     public override async Task InstallAsync()
     {
-        // Store and URL are read but not used further in this method.
-        var store = _storeContext.GetCurrentStore();
-        var storeUrl = store.Url;
-        
         // Credentials start empty and test mode on, so the gateway cannot be used until
         // Identifier, Secret and GoID are configured; a numeric GoID is required later by
         // Int64.Parse.
@@ -164,9 +160,6 @@ public class GoPayPlugin: BasePlugin, IWidgetPlugin, IPaymentMethod
     /// <param name="targetVersion">New version of the plugin</param>
     public override async Task UpdateAsync(string currentVersion, string targetVersion)
     {
-        var store = _storeContext.GetCurrentStore();
-        var storeUrl = store.Url;
-        
         // Update only refreshes locale resources; existing settings are kept as they are.
         await LocalizationHelper.AddOrUpdateLocalizationAsync<GoPayPlugin>(_localizationService, _languageService);
         await base.UpdateAsync(currentVersion, targetVersion);

@@ -59,14 +59,12 @@ public class PaymentStateViewComponent : NopViewComponent
         if (order == null)
             return Content(string.Empty);
         var paymentMethodStatus = await _localizationService.GetLocalizedEnumAsync(order.PaymentStatus);
-        PaymentStatus paymentStatus;
         try
         {
             // Parsing works only when the localized text matches an enum name (case-insensitive);
             // otherwise the status falls back to Pending.
-            paymentStatus = (PaymentStatus)Enum.Parse(typeof(PaymentStatus), paymentMethodStatus, true);
             // Only the in-memory order is changed here; nothing is saved.
-            order.PaymentStatus = paymentStatus;
+            order.PaymentStatus = Enum.Parse<PaymentStatus>(paymentMethodStatus, true);
         }
         catch (Exception)
         {

@@ -60,7 +60,6 @@ namespace Fendalia.Plugin.Payments.GoPay.Controllers
             string ClientSecret = goPaySettings.Secret;
             string GoId = goPaySettings.GoID;
             bool IsTest = goPaySettings.IsTest;
-            string storeUrl = _storeContext.GetCurrentStore().Url;
             // The sandbox connector is the default and is replaced only when test mode is off.
             var goPayConnector = new GPConnector(_testUrl, ClientID, ClientSecret, true);
             long gopayId = long.Parse(id);
@@ -70,8 +69,6 @@ namespace Fendalia.Plugin.Payments.GoPay.Controllers
             }
             // An app token has to be fetched before the payment status call can be made.
             goPayConnector.GetAppToken();
-
-            string customerReturnUrl = storeUrl + "payments/payment/" + id;
 
             var response = goPayConnector.PaymentStatus(gopayId);
 

@@ -97,23 +97,17 @@ public class ProcessPaymentService
         }
 
     
-        // The returned token is not used further in this method.
-        var token = gopayConnector.GetAppToken();
+        gopayConnector.GetAppToken();
         var customer = await _workContext.GetCurrentCustomerAsync();
         var email = customer.Email;
         var orderId = postProcessPaymentRequest.Order.Id.ToString();
-        
-        // The working currency code is read, but the payment below is always sent in CZK.
-        var currencyCode = (await _workContext.GetWorkingCurrencyAsync()).CurrencyCode;
-        decimal price = 0;
-        int priceInt;
 
         // The amount is the order total, with tax, shipping, fees and discounts applied.
-        price = postProcessPaymentRequest.Order.OrderTotal;
+        var price = postProcessPaymentRequest.Order.OrderTotal;
 
         // Amount is in minor units, rounded: for example 123.456 becomes 12346. Totals above
         // about 21.4 million overflow int.
-        priceInt = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
+        var priceInt = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
         
         var basePayment = new BasePayment
         {

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core.Domain.Customers;
-using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Payments;
 using Nop.Core.Domain.Stores;
 
@@ -30,8 +29,6 @@ namespace Nop.Core
     public interface IWorkContext
     {
         Task<Customer> GetCurrentCustomerAsync();
-
-        Task<Currency> GetWorkingCurrencyAsync();
     }
 }
 
@@ -60,14 +57,6 @@ namespace Nop.Core.Domain.Customers
     public class Customer : BaseEntity
     {
         public string Email { get; set; }
-    }
-}
-
-namespace Nop.Core.Domain.Directory
-{
-    public class Currency : BaseEntity
-    {
-        public string CurrencyCode { get; set; }
     }
 }
 

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using Nop.Core;
 using Nop.Core.Configuration;
 using Nop.Core.Domain.Customers;
-using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Payments;
@@ -146,8 +145,6 @@ public class InMemoryWorkContext : IWorkContext
     }
 
     public Task<Customer> GetCurrentCustomerAsync() => Task.FromResult(_customer);
-
-    public Task<Currency> GetWorkingCurrencyAsync() => Task.FromResult(new Currency { CurrencyCode = "CZK" });
 }
 
 public class InMemoryOrderService : IOrderService, IOrderProcessingService

@@ -27,5 +27,5 @@ public class MenuItemEventConsumer : BaseFendaliaMenuConsumer
 
     protected override string ConfigureAction => "Configure";
 
-    protected override string IconClassName => $"fas fa-mobile-alt";
+    protected override string IconClassName => "fas fa-mobile-alt";
 }

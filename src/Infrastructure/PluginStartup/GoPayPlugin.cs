@@ -52,7 +52,6 @@ public class GoPayPlugin : BasePlugin, IWidgetPlugin, IPaymentMethod
     public override async Task InstallAsync()
     {
         //settings
-        var storeUrl = _storeContext.GetCurrentStore().Url;
         var goPaySettings = new GoPaySettings()
         {
             Identifier = "",
@@ -78,7 +77,6 @@ public class GoPayPlugin : BasePlugin, IWidgetPlugin, IPaymentMethod
     /// </summary>
     public override async Task UpdateAsync(string currentVersion, string targetVersion)
     {
-        var storeScope = _storeContext.GetCurrentStore().Url;
         await LocalizationHelper.AddOrUpdateLocalizationAsync<GoPayPlugin>(_localizationService, _languageService);
         await base.UpdateAsync(currentVersion, targetVersion);
     }

@@ -43,7 +43,6 @@ public class HandlerController : ControllerBase
         var clientSecret = settings.Secret;
         var goId = settings.GoID;
         var isTest = settings.IsTest;
-        var store = _storeContext.GetCurrentStore().Url;
 
 
         // Обработка платежей
@@ -54,8 +53,7 @@ public class HandlerController : ControllerBase
             goPay = new GPConnector(_productionUrl, clientId, clientSecret, true); //Test URL : https://gw.sandbox.gopay.com/api
         }
 
-        var token = goPay.GetAppToken();
-        var redirectUrl = store + "payments/payment/" + id;
+        goPay.GetAppToken();
         var result = goPay.PaymentStatus(gopayPaymentId);
         var order = await _orderService.GetOrderByIdAsync(int.Parse(result.OrderNumber));
         if (result.State == Payment.SessionState.PAID)

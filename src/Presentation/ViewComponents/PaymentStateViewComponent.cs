@@ -59,10 +59,9 @@ public class PaymentStateViewComponent : NopViewComponent
         // enum name, ignoring case; any other label falls to Pending.
         try
         {
-            var status = (PaymentStatus)Enum.Parse(typeof(PaymentStatus), paymentMethodStatus, ignoreCase:true);
             // The status is assigned on the loaded order only and is never saved through the order
             // service here.
-            order.PaymentStatus = status;
+            order.PaymentStatus = Enum.Parse<PaymentStatus>(paymentMethodStatus, ignoreCase: true);
         }
         catch (Exception)
         {

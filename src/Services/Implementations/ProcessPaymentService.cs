@@ -92,7 +92,6 @@ public class ProcessPaymentService
         var currentCustomer = await _workContext.GetCurrentCustomerAsync();
         var email = currentCustomer.Email;
         string orderId = postProcessPaymentRequest.Order.Id.ToString();
-        var currencyCode = (await _workContext.GetWorkingCurrencyAsync()).CurrencyCode;
         
         // The order total already holds shipping, tax, fees and discounts.
         decimal price = postProcessPaymentRequest.Order.OrderTotal;
@@ -101,7 +100,6 @@ public class ProcessPaymentService
         // two decimals is rounded.
         var amount = (int)Math.Round(price * 100, MidpointRounding.AwayFromZero);
 
-        // The currency is always CZK, whatever the working currency read above is.
         var payment = new BasePayment
         {
             Amount = amount,
